@@ -66,7 +66,15 @@ namespace vJoySteering
 
         private void buttonStart_Click(object sender, RoutedEventArgs e)
         {
-            feeder.Start();
+            try
+            {
+                feeder.Start();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("ERROR! Couldn't start feeding! " + ex.Message);
+                return;
+            }
             timerOutput.Start();
             // Collects once before switching to low-latency mode so fewer collections interrupt
             // the polling loop later.

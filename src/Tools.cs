@@ -71,16 +71,16 @@ namespace vJoySteering
                 // Scale that stretches what is left between the bands back to full travel; e.g.
                 // deadzone 0.1 with centre 0 and max 1 gives 1 / 0.8 = 1.25, so 0.5 becomes (0.5 -
                 // 0.1) * 1.25 = 0.5.
-                double eh = (maxValue - centerValue) / ((maxValue - centerValue) - (allowedArea * 2.0));
+                double rescale = (maxValue - centerValue) / ((maxValue - centerValue) - (allowedArea * 2.0));
                 if (value >= (centerValue + allowedArea))
                 {
                     // Subtracting allowedArea alone assumes a centre of zero, as the two-argument
                     // overload passes.
-                    return (value - allowedArea) * eh;
+                    return (value - allowedArea) * rescale;
                 }
                 else if (value <= (centerValue - allowedArea))
                 {
-                    return (value + allowedArea) * eh;
+                    return (value + allowedArea) * rescale;
                 }
                 else
                 {

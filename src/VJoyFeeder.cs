@@ -135,7 +135,7 @@ namespace vJoySteering
         {
             State state;
             Controller controller = null;
-            double sineOutput = 0.0;
+            double sineAngle = 0.0;
                 
             while (true)
             {
@@ -164,14 +164,14 @@ namespace vJoySteering
                 // right one 0..1, and right takes precedence if both are set.
                 if (setupModeLeft)
                 {
-                    output = (Math.Sin(sineOutput) * 0.5) - 0.5;
+                    output = (Math.Sin(sineAngle) * 0.5) - 0.5;
                 }
                 if (setupModeRight)
                 {
-                    output = (Math.Sin(sineOutput) * 0.5) + 0.5;
+                    output = (Math.Sin(sineAngle) * 0.5) + 0.5;
                 }
                 // A step of 0.04 radians every 5 ms gives one full sweep in roughly 0.8 seconds.
-                sineOutput += 0.2 / SLEEPTIME;
+                sineAngle += 0.2 / SLEEPTIME;
 
                 if (output > 1.0) output = 1.0;
                 if (output < -1.0) output = -1.0;

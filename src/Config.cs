@@ -64,8 +64,6 @@ namespace vJoySteering
         {
             Config result = null;
             XmlSerializer serializer = new XmlSerializer(typeof(Config));
-            XmlWriterSettings settings = new XmlWriterSettings();
-            settings.Indent = true;
             XmlReader reader = XmlReader.Create(filename);
             try
             {

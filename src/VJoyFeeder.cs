@@ -99,8 +99,8 @@ namespace vJoySteering
                         long valueMin = 0, valueMax = 0;
                         joystick.GetVJDAxisMin(joystickIndex, HID_USAGES.HID_USAGE_X, ref valueMin);
                         joystick.GetVJDAxisMax(joystickIndex, HID_USAGES.HID_USAGE_X, ref valueMax);
-                        vJoyMin = (double)valueMin;
-                        vJoyMax = (double)valueMax;
+                        vJoyMin = valueMin;
+                        vJoyMax = valueMax;
                         // The midpoint of the axis range, which is what a zero steering output
                         // maps to.
                         vJoyCenter = vJoyMin + ((vJoyMax - vJoyMin) / 2.0);
@@ -154,7 +154,7 @@ namespace vJoySteering
                 if ((controller != null) && controller.IsConnected)
                 {
                     state = controller.GetState();
-                    output = (double)state.Gamepad.LeftThumbX / 32768.0;
+                    output = state.Gamepad.LeftThumbX / 32768.0;
                     output = Tools.CenterDeadzone(output, config.SteeringDeadzone);
                     output = Tools.Gamma(output, config.SteeringGamma);
                     output = output * config.SteeringLockLimit;
